@@ -7,8 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using SdDirectory = System.IO.Directory;
-using SdFile = System.IO.File;
 
 namespace Gears.SettingsManager
 {

@@ -1,5 +1,3 @@
-using Gears.Settings;
-
 namespace Gears.UI
 {
     public class XUiC_InGameMenu : XUiC_InGameMenuWindow

@@ -1,7 +1,5 @@
 namespace Gears.UI
 {
-    public delegate void OnToggleSelectionChangedEvent(XUiController sender, string selectedToggle);
-
     /// <summary>
     /// Two-button switch that reports the label of the selected side as its value.
     /// </summary>

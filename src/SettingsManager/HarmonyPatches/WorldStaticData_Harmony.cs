@@ -53,7 +53,7 @@ namespace Gears.SettingsManager.HarmonyPatches
 
 			Logging.Inform($"Received config file '{_name}' from server. Len: {_data.Length}");
 
-			string data = WorldSettingsStaticData.FromCompressedData(_data).WorldSettingsXml;
+			XmlFile data = WorldSettingsStaticData.FromCompressedData(_data).WorldSettingsXml;
 
 			WorldSettingsFromXml.LoadWorldSettingsFromXmlFile(data);
 			Logging.Inform("Loaded World Mod Settings");

@@ -39,15 +39,15 @@ namespace Gears.SettingsManager.Settings
 
             if(typeof(T) == typeof(ISelectorWorldSetting))
             {
-                setting = new SelectorSetting(name, displayKey) as T;
+                setting = new SelectorWorldSetting(name, displayKey) as T;
             }
             if (typeof(T) == typeof(ISliderWorldSetting))
             {
-                setting = new SliderSetting(name, displayKey) as T;
+                setting = new SliderWorldSetting(name, displayKey) as T;
             }
             if (typeof(T) == typeof(ISwitchWorldSetting))
             {
-                setting = new SwitchSetting(name, displayKey) as T;
+                setting = new SwitchWorldSetting(name, displayKey) as T;
             }
 
             if(setting is WorldModSetting modSetting)

@@ -1,0 +1,50 @@
+using System.IO;
+using System.Linq;
+using Gears.SettingsManager;
+using Gears.SettingsManager.Settings;
+using Gears.SettingsManager.Settings.XmlLoading;
+using GearsAPI.Settings.Global;
+using GearsAPI.Settings.World;
+
+namespace Gears.Tests
+{
+    /// <summary>
+    /// J2: setting definitions read from a mod's ModSettings.xml.
+    /// </summary>
+    public class SettingsFromXmlTests
+    {
+        private static GearsMod Load(string modSettings)
+        {
+            var run = new GameRun(false);
+            string dir = run.AddMod("XmlMod", modSettings);
+            var mod = GearsMod.LoadFromMod(new Mod { Name = "XmlMod", DisplayName = "XmlMod", Path = dir });
+            ModSettingsFromXml.LoadSettingsFromMod(mod);
+            return mod;
+        }
+
+        [Fact]
+        public void TheExampleFileGivesItsTreeAndAllowedValues()
+        {
+            var mod = Load(File.ReadAllText(Path.Combine(GameRun.RepoRoot, "example", "ModSettings.xml")));
+
+            var category = mod.GlobalSettings.GetTab("General").GetCategory("Main");
+            Assert.Equal(new[] { "Main", "Difficulty", "Count", "Volume", "Enabled", "Tint", "Action" }, category.GetAllSettings().Select(s => s.Name));
+            var difficulty = category.GetSetting<ISelectorGlobalSetting>("Difficulty");
+            Assert.Equal(new[] { "Easy", "Normal", "Hard" }, difficulty.GetAllowedValues());
+            Assert.True(difficulty.Wrap);
+            Assert.Equal("Normal", difficulty.CurrentValue);
+            Assert.Equal(11, category.GetSetting<ISliderGlobalSetting>("Count").GetAllowedValues().Length);
+            var volume = category.GetSetting<ISliderGlobalSetting>("Volume");
+            Assert.Equal("P0", volume.FormatterString);
+            Assert.Equal(0.1f.ToString("P0"), volume.GetAllowedValues()[1]);
+            Assert.Equal(("Off", "On"), (category.GetSetting<ISwitchGlobalSetting>("Enabled").LeftValue, category.GetSetting<ISwitchGlobalSetting>("Enabled").RightValue));
+            Assert.Equal("255,128,0,255", category.GetSetting<IColorSelectorGlobalSetting>("Tint").CurrentColor.ToSDString());
+            Assert.NotNull(category.GetSetting<IControlBindingSetting>("Action"));
+
+            var rules = mod.WorldSettings.GetCategory("Rules");
+            Assert.Equal(new[] { "Low", "Normal", "High" }, rules.GetSetting<ISelectorWorldSetting>("Loot").GetAllowedValues());
+            Assert.Equal(new[] { "1", "2", "3", "4", "5" }, rules.GetSetting<ISliderWorldSetting>("Speed").GetAllowedValues());
+            Assert.Equal("Off", rules.GetSetting<ISwitchWorldSetting>("PvP").CurrentValue);
+        }
+    }
+}
