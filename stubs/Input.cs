@@ -24,6 +24,9 @@ namespace InControl
         private readonly List<BindingSource> defaultBindings = new List<BindingSource>();
         private readonly List<BindingSource> bindings = new List<BindingSource>();
 
+        /// <summary>
+        /// Raised when a binding is added, as when the player binds a new key.
+        /// </summary>
         public event Action OnBindingsChanged;
 
         public PlayerAction(string _name)
@@ -53,14 +56,12 @@ namespace InControl
         public void UnbindBindingsOfType(bool _controller)
         {
             bindings.RemoveAll(b => b.IsController == _controller);
-            OnBindingsChanged?.Invoke();
         }
 
         public void ResetBindings()
         {
             bindings.Clear();
             bindings.AddRange(defaultBindings);
-            OnBindingsChanged?.Invoke();
         }
 
         /// <summary>

@@ -10,6 +10,8 @@ using System.Linq;
 public static class Program
 {
     private const string Usage = "usage: Game <game folder> <user-data folder>";
+    private const int FramesPerCommand = 3;
+    private static XUi xui;
 
     public static int Main(string[] args)
     {
@@ -28,6 +30,8 @@ public static class Program
             Localization.LoadFile(mod.Path + "/Config/Localization.txt");
         ModEvents.GameAwake.Invoke();
         XmlPatcher.PatchGameXmls(gameDir + "/Data/Config", ModManager.GetLoadedMods());
+        if (XmlPatcher.PatchedFiles.TryGetValue("XUi/windows.xml", out XmlFile layout))
+            xui = XUiLoader.Load(layout);
         Log.Out("Game ready");
 
         string line;
@@ -77,8 +81,95 @@ public static class Program
                 // xml <file name>: prints a patched game XML file
                 Console.WriteLine(XmlPatcher.PatchedFiles[words[1]].XmlDoc.ToString());
                 break;
+            case "open":
+                // open <window group>: e.g. mainMenu, inGameMenu
+                xui.playerUI.windowManager.Open(words[1], true);
+                break;
+            case "press":
+                // press <id>[#n]: the player clicks the n-th shown control of that id (from 0)
+                XUiController pressed = Find(words[1]);
+                pressed.Pressed(-1);
+                UIEventListener.Get(pressed.ViewComponent.UiTransform.gameObject).onClick?.Invoke(pressed.ViewComponent.UiTransform.gameObject);
+                break;
+            case "hover":
+                // hover <id>[#n]: the pointer moves over the control
+                Find(words[1]).Hovered(true);
+                break;
+            case "set":
+                // set <id>[#n] <value>: picks a value of a combo box (selector or slider)
+                SetComboBox(Find(words[1]), string.Join(" ", words.Skip(2)));
+                break;
+            case "type":
+                // type <id>[#n] <text>: replaces the text of a text input, e.g. the mods search
+                ((XUiC_TextInput)Find(words[1])).TypeByPlayer(string.Join(" ", words.Skip(2)));
+                break;
+            case "pick":
+                // pick <id>[#n] <r,g,b>: picks a colour in a colour picker
+                ((XUiC_ColorPicker)Find(words[1])).PickByPlayer(StringParsers.ParseColor32(words[2]));
+                break;
+            case "key":
+                // key <name>: the key pressed while the new-binding dialog waits
+                ((XUiC_OptionsControlsNewBinding)xui.WindowGroups[XUiC_OptionsControlsNewBinding.ID].Controller).KeyPressed(words[1]);
+                break;
+            case "cancel":
+                // cancel: the player presses Escape
+                xui.playerUI.playerInput.PermanentActions.Cancel.WasReleased = true;
+                break;
+            case "show":
+                // show: prints the open windows as text
+                Console.Write(XUiRenderer.Dump(xui));
+                break;
             default:
                 Log.Warning($"Unknown command '{words[0]}'");
+                break;
+        }
+        for (int i = 0; xui != null && i < FramesPerCommand; i++)
+            xui.UpdateFrame(0.1f);
+    }
+
+    /// <summary>
+    /// The n-th shown controller with that id, in the window group opened last that has one.
+    /// </summary>
+    private static XUiController Find(string idWithIndex)
+    {
+        string[] parts = idWithIndex.Split('#');
+        int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+        foreach (XUiWindowGroup group in Enumerable.Reverse(xui.playerUI.windowManager.OpenGroups))
+        {
+            var found = Shown(group.Controller).Where(c => c.ViewComponent.ID == parts[0]).ToList();
+            if (found.Count > index)
+                return found[index];
+        }
+        throw new ArgumentException($"no shown control '{idWithIndex}'");
+    }
+
+    private static IEnumerable<XUiController> Shown(XUiController controller)
+    {
+        if (!controller.ViewComponent.IsVisible)
+            yield break;
+        yield return controller;
+        foreach (XUiController child in controller.Children)
+        {
+            foreach (XUiController shown in Shown(child))
+                yield return shown;
+        }
+    }
+
+    private static void SetComboBox(XUiController control, string text)
+    {
+        switch (control)
+        {
+            case XUiC_ComboBoxList<string> list when list.TryParse(text, out string value):
+                list.ChangeValueByPlayer(value);
+                break;
+            case XUiC_ComboBoxInt slider when slider.TryParse(text, out long value):
+                slider.ChangeValueByPlayer(value);
+                break;
+            case XUiC_ComboBoxFloat slider when slider.TryParse(text, out double value):
+                slider.ChangeValueByPlayer(value);
+                break;
+            default:
+                Log.Warning($"'{text}' is not a value of {control.ViewComponent.ID}");
                 break;
         }
     }

@@ -38,7 +38,7 @@ public class XUi : XUiController
     {
         foreach (XUiWindowGroup group in WindowGroups.Values)
         {
-            T found = group.Controller.GetChildByType<T>();
+            T found = group.Controller as T ?? group.Controller.GetChildByType<T>();
             if (found != null)
                 return found;
         }

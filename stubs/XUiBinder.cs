@@ -181,6 +181,8 @@ namespace Quartz.Views
         /// </summary>
         public static void RefreshBindings(XUiController _controller)
         {
+            if (_controller is XUiC_ListEntry row && row.Entry == null)
+                return;
             XUiView view = _controller.ViewComponent;
             XElement element = view?.Element;
             if (element != null)

@@ -120,7 +120,7 @@ public class XUiC_ComboBoxFloat : XUiC_ComboBox<double>
 
     protected override string Format(double _value) => string.IsNullOrEmpty(FormatString) ? _value.ToString(CultureInfo.CurrentCulture) : _value.ToString(FormatString, CultureInfo.InvariantCulture);
 
-    public override string Describe() => base.Describe() + $" range {Format(Min)}..{Format(Max)} step {incrementSize.ToString(CultureInfo.InvariantCulture)}";
+    public override string Describe() => base.Describe() + $" range {Format(Min)}..{Format(Max)} step {incrementSize.ToString("G6", CultureInfo.InvariantCulture)}";
 }
 
 public delegate void XUiEvent_InputOnChangedEventHandler(XUiController _sender, string _text, bool _changeFromCode);
@@ -228,6 +228,7 @@ public class XUiC_List<T> : XUiController where T : XUiListEntry<T>
     private XUiC_TextInput searchInput;
     private string search = "";
     private int selectedEntryIndex = -1;
+    private T selectedEntry;
 
     public event XUiEvent_ListSelectionChangedEventHandler<T> SelectionChanged;
 
@@ -238,15 +239,16 @@ public class XUiC_List<T> : XUiController where T : XUiListEntry<T>
         {
             if (value >= filteredEntries.Count)
                 value = -1;
-            T previous = SelectedEntry;
+            T previous = selectedEntry;
             selectedEntryIndex = value;
+            selectedEntry = SelectedEntry;
             for (int i = 0; i < rows.Count; i++)
             {
                 if (rows[i].ViewComponent is XUiV_Button button)
                     button.Selected = i == value;
             }
-            if (!ReferenceEquals(previous, SelectedEntry))
-                SelectionChanged?.Invoke(this, previous, SelectedEntry);
+            if (!ReferenceEquals(previous, selectedEntry))
+                SelectionChanged?.Invoke(this, previous, selectedEntry);
         }
     }
 

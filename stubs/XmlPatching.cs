@@ -93,23 +93,24 @@ public static class XmlPatcher
     {
         if (!Directory.Exists(_configDir))
             return;
-        foreach (string gamePath in Directory.GetFiles(_configDir, "*.xml").OrderBy(f => f, StringComparer.Ordinal))
+        foreach (string gamePath in Directory.GetFiles(_configDir, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
         {
-            string fileName = Path.GetFileName(gamePath);
-            var gameFile = new XmlFile(_configDir, fileName, false, false);
+            string fileName = Path.GetRelativePath(_configDir, gamePath).Replace('\\', '/');
+            var gameFile = new XmlFile(Path.GetDirectoryName(gamePath), Path.GetFileName(gamePath), false, false);
             foreach (Mod mod in _mods)
             {
                 if (File.Exists(mod.Path + "/Config/" + fileName))
                     PatchFile(gameFile, mod, fileName);
             }
             PatchedFiles[fileName] = gameFile;
-            WorldStaticData.ConfigFiles[Path.GetFileNameWithoutExtension(fileName)] = System.Text.Encoding.UTF8.GetBytes(gameFile.XmlDoc.ToString());
+            if (!fileName.Contains('/'))
+                WorldStaticData.ConfigFiles[Path.GetFileNameWithoutExtension(fileName)] = System.Text.Encoding.UTF8.GetBytes(gameFile.XmlDoc.ToString());
         }
     }
 
     private static void PatchFile(XmlFile _gameFile, Mod _mod, string _fileName)
     {
-        var patchFile = new XmlFile(_mod.Path + "/Config", _fileName, false, false);
+        var patchFile = new XmlFile(Path.GetDirectoryName(_mod.Path + "/Config/" + _fileName), Path.GetFileName(_fileName), false, false);
         bool failed = false;
         try
         {

@@ -180,22 +180,21 @@ namespace Gears.UI
                  );
 
                 CheckIfValueChanged(currentBinding);
+                displayValue = currentBinding;
             }
 
             if (setting is GlobalModValueSetting modValueSetting)
             {
-                // Reports only a real difference from the stored value. The display is reset
-                // either way, so a pending edit is dropped.
-                if (modValueSetting.CurrentValue != modValueSetting.DefaultValue)
-                    ValueChanged(setting, modValueSetting.DefaultValue);
+                // Reports a real difference from the stored value, and otherwise null, so a
+                // pending edit is dropped with the display.
+                CheckIfValueChanged(modValueSetting.DefaultValue);
 
                 displayValue = modValueSetting.DefaultValue;
             }
 
             if (setting is ColorSelectorSetting colorSetting)
             {
-                if (colorSetting.CurrentColor != colorSetting.DefaultColor)
-                    ValueChanged(setting, colorSetting.DefaultColor.ToSDString());
+                CheckIfColorChanged(colorSetting.DefaultColor);
 
                 displayValue = colorSetting.DefaultColor.ToSDString();
                 displayColor = colorSetting.DefaultColor;
