@@ -25,14 +25,10 @@ public static class SdDirectory
 public class XmlFile
 {
     public XDocument XmlDoc;
-    public readonly string Directory;
-    public readonly string Filename;
     private List<XObject> xpathResults;
 
     public XmlFile(string _directory, string _filename, bool _loadAsync, bool _throwExc)
     {
-        Directory = _directory;
-        Filename = _filename;
         XmlDoc = XDocument.Load(_directory + "/" + _filename, LoadOptions.SetLineInfo);
     }
 

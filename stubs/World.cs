@@ -12,12 +12,9 @@ public class GameManager
 {
     public static readonly GameManager Instance = new GameManager();
 
-    public bool IsServer { get; private set; }
-
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void StartAsServer(bool _offline)
     {
-        IsServer = true;
         Log.Out($"Server started: world '{GamePrefs.GetString(EnumGamePrefs.GameWorld)}', game '{GamePrefs.GetString(EnumGamePrefs.GameName)}', offline {_offline}");
     }
 }

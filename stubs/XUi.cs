@@ -11,7 +11,7 @@ using UnityEngine;
 public delegate void XUiEvent_OnPressEventHandler(XUiController _sender, int _mouseButton);
 public delegate void XUiEvent_OnHoverEventHandler(XUiController _sender, bool _isOver);
 
-public class XUi : XUiController
+public class XUi
 {
     public static bool InGameMenuOpen;
 
@@ -20,7 +20,6 @@ public class XUi : XUiController
 
     public XUi()
     {
-        xui = this;
         playerUI = new LocalPlayerUI(this);
     }
 
@@ -113,11 +112,6 @@ public class GUIWindowManager
             return;
         _group.Controller.OnClose();
     }
-
-    public bool IsWindowOpen(string _windowGroupId)
-    {
-        return OpenGroups.Any(g => g.Id == _windowGroupId);
-    }
 }
 
 public class XUiWindowGroup
@@ -181,7 +175,7 @@ public class XUiController
     /// <summary>
     /// Evaluates again the {binding} attributes of the views below this controller.
     /// </summary>
-    public void RefreshBindings(bool _forceAll = false)
+    public void RefreshBindings()
     {
         Quartz.Views.XuiBinder.RefreshBindings(this);
     }

@@ -388,12 +388,6 @@ public class XUiC_InGameMenuWindow : XUiController
         if (GetChildById("btnResume") is XUiC_SimpleButton resume)
             resume.OnPressed += (_sender, _button) => xui.playerUI.windowManager.Close(windowGroup, false);
     }
-
-    public override void OnClose()
-    {
-        base.OnClose();
-        continueGamePause = false;
-    }
 }
 
 /// <summary>

@@ -32,16 +32,7 @@ namespace Gears.SettingsManager.Settings.XmlLoading
             }
 
             var xmlFile = new XmlFile(directoryPath, System.IO.Path.GetFileName(fileName), false, false);
-            var root = xmlFile.XmlDoc.Element("ModSettings");
-            if (root == null)
-            {
-                Logging.Error(TAG, "Root element is not ModSettings in " + fileName);
-                xmlFile.XmlDoc.RemoveNodes();
-                xmlFile.XmlDoc.Add(new XElement("ModSettings"));
-                return xmlFile;
-            }
-
-            foreach (var elMod in root.Elements("Mod"))
+            foreach (var elMod in xmlFile.XmlDoc.Element("ModSettings").Elements("Mod"))
             {
                 var modName = elMod.GetAttribute("name");
                 var mod = GearsSettingsManagerImpl.GetGearsMod(modName);
