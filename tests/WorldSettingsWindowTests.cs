@@ -12,14 +12,17 @@ namespace Gears.Tests
         private static string[] Shows(string output) => output.Split("> show").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
 
         [Fact]
-        public void J11_AValueSavedForANewGameIsTheServersValueWhenItStarts()
+        public void J11_AValueSavedForANewGameIsShownAgainAndIsTheServersValueWhenItStarts()
         {
             var run = new GameRun();
             run.Start("open mainMenu", "press btnNewGame", "type txtWorld W", "type txtGame New", "press btnWorldSettings", "set comboBoxList High", "press btnSave");
+            var reopened = Shows(run.Start("open mainMenu", "press btnContinueGame", "type txtWorld W", "type txtGame New", "press btnWorldSettings", "show", "set comboBoxInt 3", "press btnSave"));
 
             string output = run.Start("start W New");
 
+            Assert.Contains("combobox #comboBoxList value='High'", reopened[0]);
             Assert.Contains("ExampleMod.Rules.Loot = High", output);
+            Assert.Contains("ExampleMod.Rules.Speed = 3", output);
             Assert.Contains("[ExampleMod] OnWorldSettingsLoaded Rules.Loot = High", output);
         }
 

@@ -38,9 +38,17 @@ namespace Gears.UI
             }
         }
 
+        /// <summary>
+        /// The file Save writes: the new game's or the current world's.
+        /// </summary>
+        private string GetWorldSettingsPath()
+        {
+            return IsNewGame ? Gears.Util.GearsIO.GetNewGameWorldSettingsPath() : Gears.Util.GearsIO.GetWorldSettingsPath();
+        }
+
         public void SaveWorldSettings()
         {
-            var path = IsNewGame ? Gears.Util.GearsIO.GetNewGameWorldSettingsPath() : Gears.Util.GearsIO.GetWorldSettingsPath();
+            var path = GetWorldSettingsPath();
 
             // The target folder may not exist yet, so it is created before the settings file is
             // written.
@@ -85,6 +93,13 @@ namespace Gears.UI
             var childByType = _xui.GetChildByType<XUiC_WorldSettingsWindow>();
 
             childByType.IsNewGame = isNewGame;
+
+            // The rows show what Save last wrote for that game; without a file the values in
+            // memory stay.
+            var path = childByType.GetWorldSettingsPath();
+            if (SdFile.Exists(path))
+                Gears.SettingsManager.Settings.XmlLoading.WorldSettingsFromXml.LoadWorldSettingsFromFile(path);
+
             _xui.playerUI.windowManager.Open(childByType.windowGroup, false);
         }
     }
