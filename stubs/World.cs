@@ -1,7 +1,7 @@
-// Stand-in for the game's world start and networking: GameManager.StartAsServer, WorldStaticData
-// (the config files a host sends to a joining client), ClientInfo, NetPackage, NetPackageManager,
-// NetPackageConfigFile. The network is a file: what a ClientInfo sends is appended to it as one
-// line a package, and a client run reads it back.
+// Stand-in for the game's world start and networking: GameManager.StartAsServer (which loads the
+// game's XML files anew), WorldStaticData (the config files a host sends to a joining client),
+// ClientInfo, NetPackage, NetPackageManager, NetPackageConfigFile. The network is a file: what a
+// ClientInfo sends is appended to it as one line a package, and a client run reads it back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,6 +16,8 @@ public class GameManager
     public void StartAsServer(bool _offline)
     {
         Log.Out($"Server started: world '{GamePrefs.GetString(EnumGamePrefs.GameWorld)}', game '{GamePrefs.GetString(EnumGamePrefs.GameName)}', offline {_offline}");
+        // The game loads its XML files anew for the game started, so they hold its world's settings.
+        XmlPatcher.PatchGameXmls(XmlPatcher.ConfigDir, ModManager.GetLoadedMods());
     }
 }
 

@@ -87,10 +87,16 @@ public static class XmlPatcher
     }
 
     /// <summary>
+    /// The game's config folder that PatchGameXmls patched last.
+    /// </summary>
+    public static string ConfigDir;
+
+    /// <summary>
     /// Patches each file of the game's config folder with the mods' files of the same name.
     /// </summary>
     public static void PatchGameXmls(string _configDir, List<Mod> _mods)
     {
+        ConfigDir = _configDir;
         if (!Directory.Exists(_configDir))
             return;
         foreach (string gamePath in Directory.GetFiles(_configDir, "*.xml", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))

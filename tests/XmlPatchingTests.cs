@@ -36,12 +36,14 @@ namespace Gears.Tests
         public void J7_ThePatchedFileHoldsTheSettingsCurrentValues()
         {
             var run = WithSaved(("Count", "8"), ("Tint", "1,2,3,255"));
+            string world = Directory.CreateDirectory(Path.Combine(run.UserDir, "Saves", "W", "G")).FullName;
+            File.WriteAllText(Path.Combine(world, "WorldModSettings.xml"), "<WorldModSettings><Mod name=\"ExampleMod\"><Setting name=\"Loot\" value=\"High\" /></Mod></WorldModSettings>");
 
-            var sword = Item(run.Start("xml items.xml"), "exampleSword");
+            var sword = Item(run.Start("start W G", "xml items.xml"), "exampleSword");
 
             Assert.Equal("8", Property(sword, "Damage"));
             Assert.Equal("1,2,3,255", Property(sword, "Tint"));
-            Assert.Equal("Normal", Property(sword, "Loot"));
+            Assert.Equal("High", Property(sword, "Loot"));
         }
 
         [Fact]
