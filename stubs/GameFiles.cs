@@ -140,7 +140,8 @@ public static class Localization
 public static class StringParsers
 {
     /// <summary>
-    /// "r,g,b" or "r,g,b,a" with bytes 0-255; anything else gives clear.
+    /// "r,g,b" or "r,g,b,a", each part clamped to 0-255; fewer than three parts give clear, and a
+    /// part that is not a whole number throws.
     /// </summary>
     public static Color32 ParseColor32(string _input)
     {

@@ -71,7 +71,7 @@ namespace InControl
         {
             var names = bindings.Where(b => b.IsController == _controller).Select(b => b.Name).ToList();
             if (names.Count == 0)
-                return _emptyStyle == XUiUtils.EmptyBindingStyle.LocalizedNone ? Localization.Get("none") : "";
+                return Localization.Get("none");
             return string.Join(", ", names);
         }
     }
@@ -84,8 +84,6 @@ namespace Platform
         public enum InputStyle
         {
             Undefined,
-            Keyboard,
-            Controller,
         }
     }
 }

@@ -69,7 +69,9 @@ public static class Program
                 GameManager.Instance.StartAsServer(false);
                 break;
             case "join":
-                // join <connection file>: a client joins the host; what it is sent goes into the file
+                // join <connection file>: a client joins the host; what it is sent goes into the file,
+                // which each join starts afresh
+                File.WriteAllText(words[1], "");
                 WorldStaticData.SendXmlsToClient(new ClientInfo(words[1]));
                 break;
             case "connect":

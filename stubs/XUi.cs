@@ -384,7 +384,6 @@ public static class XUiUtils
 {
     public enum EmptyBindingStyle
     {
-        EmptyString,
         LocalizedNone,
     }
 

@@ -180,7 +180,8 @@ public class XUiC_ColorPicker : XUiController, IDescribed
     }
 
     /// <summary>
-    /// Makes the saturation/vibrance square's texture for the selected colour's hue.
+    /// Makes the saturation/vibrance square's texture anew: the same one each time, whatever the
+    /// colour.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void setupSaturationVibranceTexture()

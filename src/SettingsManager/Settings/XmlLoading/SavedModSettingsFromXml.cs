@@ -14,8 +14,8 @@ namespace Gears.SettingsManager.Settings.XmlLoading
         private const string TAG = "SavedModSettingsFromXml";
 
         /// <summary>
-        /// Without a saved file, an empty one with a ModSettings root is written first, so the
-        /// returned file always has that root.
+        /// Without a saved file, an empty one with a ModSettings root is written first; a file that
+        /// exists is read as it is.
         /// </summary>
         public static XmlFile LoadSavedModSettingsFromFile()
         {
