@@ -1,5 +1,7 @@
 using System.Linq;
+using System.Xml.Linq;
 using Gears.SettingsManager;
+using Gears.SettingsManager.Settings;
 using Gears.SettingsManager.Settings.XmlLoading;
 using GearsAPI.Settings.Global;
 using GearsAPI.Settings.World;
@@ -31,6 +33,8 @@ namespace Gears.Tests
             Assert.IsAssignableFrom<ISwitchGlobalSetting>(category.CreateSetting<ISwitchGlobalSetting>("Switch", "s"));
             var binding = category.CreateSetting<IControlBindingSetting>("Binding", "s");
             Assert.Same(category, binding.Category);
+            Assert.Same(tab, category.Tab);
+            Assert.Same(tab, binding.Tab);
             Assert.Null(category.CreateSetting<IGlobalValueSetting>("Other", "s"));
             Assert.Equal(new[] { "C", "Selector", "Slider", "Switch", "Binding" }, tab.GetAllModSettings().Select(s => s.Name));
             Assert.True(mod.HasGlobalSettings());
@@ -67,6 +71,20 @@ namespace Gears.Tests
             world.RemoveSetting(w);
             Assert.True(mod.WorldSettings.RemoveCategory("W"));
             Assert.False(mod.HasWorldSettings());
+        }
+
+        [Fact]
+        public void ASettingWithNoValueIsSavedWithAnEmptyOne()
+        {
+            var mod = NewMod();
+            mod.GlobalSettings.CreateTab("T").CreateCategory("C", "c").CreateSetting<ISelectorGlobalSetting>("G", "g");
+            mod.WorldSettings.CreateCategory("W", "w").CreateSetting<ISelectorWorldSetting>("S", "s");
+            var saved = new XElement("Saved");
+
+            mod.SaveCurrentSettings(saved);
+            ((WorldModSettings)mod.WorldSettings).SaveWorldSettings(saved);
+
+            Assert.Equal(new[] { "", "" }, saved.Descendants("Setting").Select(s => (string)s.Attribute("value")));
         }
 
         [Fact]

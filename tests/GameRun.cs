@@ -18,6 +18,11 @@ namespace Gears.Tests
         public readonly string UserDir;
 
         /// <summary>
+        /// The locale the game runs in (LC_ALL), when set.
+        /// </summary>
+        public string Language;
+
+        /// <summary>
         /// A game folder with the game's data, the built Gears and, unless left out, the example.
         /// </summary>
         public GameRun(bool withExample = true)
@@ -56,6 +61,8 @@ namespace Gears.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
+            if (Language != null)
+                info.Environment["LC_ALL"] = Language;
             using var process = Process.Start(info);
             process.StandardInput.Write(string.Join("\n", commands.Append("quit")) + "\n");
             process.StandardInput.Close();

@@ -74,6 +74,16 @@ namespace Gears.Tests
         }
 
         [Fact]
+        public void AFloatIsShownAndSavedWithADotInACommaCulture()
+        {
+            var run = new GameRun { Language = "de_DE.UTF-8" };
+            var shows = Shows(run.Start(OpenMods.Concat(new[] { "show", "set comboBoxFloat 0,8", "press btnApply" }).ToArray()));
+
+            Assert.Contains("value='50 %'", Line(shows[0], "#comboBoxFloat"));
+            Assert.Equal("0.8", Saved(run, "Volume"));
+        }
+
+        [Fact]
         public void AnUndoneEditIsNoLongerPendingAndDefaultsResetTheRows()
         {
             var shows = Shows(new GameRun().Start(OpenMods.Concat(new[] { "set comboBoxInt 7", "set comboBoxInt 5", "show",

@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Gears.SettingsManager;
 using Gears.SettingsManager.Settings;
 using Gears.SettingsManager.Settings.XmlLoading;
@@ -45,6 +47,29 @@ namespace Gears.Tests
             Assert.Equal(new[] { "Low", "Normal", "High" }, rules.GetSetting<ISelectorWorldSetting>("Loot").GetAllowedValues());
             Assert.Equal(new[] { "1", "2", "3", "4", "5" }, rules.GetSetting<ISliderWorldSetting>("Speed").GetAllowedValues());
             Assert.Equal("Off", rules.GetSetting<ISwitchWorldSetting>("PvP").CurrentValue);
+        }
+
+        [Fact]
+        public void AnIntRangeEndsAtItsLastWholeStepAndAFloatRangeIsReadAndWrittenWithADotInACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var mod = Load("<ModSettings><Global><Tab name=\"T\"><Category name=\"C\"><Selector name=\"I\"><Property type=\"incrementalValuesInt\" increment=\"4\" minValue=\"0\" maxValue=\"11\"/></Selector>" +
+                    "<Selector name=\"F\"><Property type=\"incrementalValuesFloat\" increment=\"0.25\" minValue=\"0\" maxValue=\"1\"/><Property type=\"formatter\" formatString=\"0.00\"/></Selector></Category></Tab></Global></ModSettings>");
+                var category = mod.GlobalSettings.GetTab("T").GetCategory("C");
+                var written = new XElement("Global");
+                ((GlobalModSettings)mod.GlobalSettings).SaveSettingsXml(written);
+
+                Assert.Equal(new[] { "0", "4", "8" }, category.GetSetting<ISelectorGlobalSetting>("I").GetAllowedValues());
+                Assert.Equal(new[] { "0.00", "0.25", "0.50", "0.75", "1.00" }, category.GetSetting<ISelectorGlobalSetting>("F").GetAllowedValues());
+                Assert.Equal("0.25", (string)written.Descendants("Property").First(p => (string)p.Attribute("type") == "incrementalValuesFloat").Attribute("increment"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -26,6 +26,29 @@ namespace Gears.Tests
             Assert.Single(lines, l => l.Contains("OnGlobalSettingsLoaded Main.Difficulty = Normal"));
         }
 
+        public abstract class AbstractModApi : IGearsModApi
+        {
+            public static int Created;
+            protected AbstractModApi() => Created++;
+            public void InitMod(IGearsMod modInstance) { }
+            public void OnGlobalSettingsLoaded(IModGlobalSettings modSettings) { }
+            public void OnWorldSettingsLoaded(GearsAPI.Settings.World.IModWorldSettings modSettings) { }
+        }
+
+        public class ModApi : AbstractModApi { }
+
+        public class ModApiWithArgument : AbstractModApi { public ModApiWithArgument(int argument) { } }
+
+        [Fact]
+        public void AbstractApiTypesAndTypesWithoutAParameterlessConstructorAreSkipped()
+        {
+            var mod = new Mod { Name = "Tests", Path = GameRun.RepoRoot };
+            mod.AllAssemblies.Add(typeof(ModApi).Assembly);
+
+            Assert.True(GearsMod.LoadFromMod(mod).LoadIGearsModApiCode());
+            Assert.Equal(1, AbstractModApi.Created);
+        }
+
         [Fact]
         public void J2_AMissingUnparsableEmptyOrMisnamedFileIsLoggedAndSkipped()
         {

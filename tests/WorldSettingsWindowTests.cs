@@ -27,6 +27,19 @@ namespace Gears.Tests
         }
 
         [Fact]
+        public void AFloatIsShownAndSavedWithADotInACommaCulture()
+        {
+            var run = new GameRun { Language = "de_DE.UTF-8" };
+            run.AddMod("Floats", "<ModSettings><World><Category name=\"C\"><Slider name=\"Rate\" defaultValue=\"0.5\"><Property type=\"incrementalValuesFloat\" increment=\"0.25\" minValue=\"0\" maxValue=\"1\"/></Slider></Category></World></ModSettings>");
+
+            var shows = Shows(run.Start("open mainMenu", "press btnContinueGame", "type txtWorld W", "type txtGame G", "press btnWorldSettings", "press tabButtonSimple#1", "show", "set comboBoxFloat 0,75", "press btnSave"));
+
+            Assert.Contains("combobox #comboBoxFloat value='0,5' range 0..1 step 0.25", shows[0]);
+            var saved = XDocument.Load(Path.Combine(run.UserDir, "Saves", "W", "G", "WorldModSettings.xml"));
+            Assert.Equal("0.75", (string)saved.Descendants("Setting").Single(s => (string)s.Attribute("name") == "Rate").Attribute("value"));
+        }
+
+        [Fact]
         public void EachModHasAPageDefaultsResetItAndBackOrCancelClose()
         {
             var run = new GameRun();

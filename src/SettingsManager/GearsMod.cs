@@ -108,9 +108,10 @@ namespace Gears.SettingsManager
                         foreach (var type in assembly.GetTypes())
                         {
                             // Every type assignable to IGearsModApi, except the interface itself,
-                            // gets its own instance through a parameterless constructor. Several
-                            // implementations in one mod all get callbacks.
-                            if (settingsType.IsAssignableFrom(type) && !settingsType.Equals(type))
+                            // gets its own instance through a parameterless constructor; abstract
+                            // types and types without one are skipped. Several implementations in
+                            // one mod all get callbacks.
+                            if (settingsType.IsAssignableFrom(type) && !settingsType.Equals(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
                             {
                                 Logging.Inform("Found IGearsModAPI for '" + Mod.Name + "' in " + ReflectionHelpers.GetAssemblyNameWithLocation(assembly) + ", creating instance");
                                 IGearsModApi instance = (IGearsModApi)Activator.CreateInstance(type);
@@ -206,12 +207,12 @@ namespace Gears.SettingsManager
                 var bannerWithAttribute = root.Element("Banner");
                 if (bannerWithAttribute != null)
                 {
-                    gearsMod.BannerPath = bannerWithAttribute.Attribute("value").Value;
+                    gearsMod.BannerPath = bannerWithAttribute.Attribute("value")?.Value;
                 }
                 var iconWithAttribute = root.Element("Icon");
                 if (iconWithAttribute != null)
                 {
-                    gearsMod.IconPath = iconWithAttribute.Attribute("value").Value;
+                    gearsMod.IconPath = iconWithAttribute.Attribute("value")?.Value;
                 }
             }
 

@@ -225,9 +225,9 @@ namespace Gears.UI
                     comboBoxFloat.incrementSize = floatProperty.Increment;
                     comboBoxFloat.FormatString = floatProperty.FormatterString;
 
-                    // displayValue must be parseable under the current culture. double.Parse and
+                    // displayValue must be parseable under the standard culture. double.Parse and
                     // long.Parse throw on malformed text.
-                    comboBoxFloat.Value = double.Parse(displayValue);
+                    comboBoxFloat.Value = double.Parse(displayValue, Utils.StandardCulture);
                     comboBoxFloat.Enabled = setting.Enabled;
                     comboBoxFloat.IsDirty = true;
                 }
@@ -448,9 +448,9 @@ namespace Gears.UI
         {
             if (setting is SliderSetting)
             {
-                // Uses the current culture's number format, the same one double.Parse uses when
+                // Uses the standard culture's number format, the same one double.Parse uses when
                 // reading the value back.
-                string s = newValue.ToString();
+                string s = newValue.ToString(Utils.StandardCulture);
                 CheckIfValueChanged(s);
 
                 IsDirty = displayValue != s;

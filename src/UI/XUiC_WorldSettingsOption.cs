@@ -62,8 +62,8 @@ namespace Gears.UI
                     this.comboBoxFloat.FormatString = floatProperty.FormatterString;
 
                     // CurrentValue is a string; double.Parse throws if it is not a number in the
-                    // current culture's format.
-                    this.comboBoxFloat.Value = double.Parse(sliderWorldSetting.CurrentValue);
+                    // standard culture's format.
+                    this.comboBoxFloat.Value = double.Parse(sliderWorldSetting.CurrentValue, Utils.StandardCulture);
                     this.comboBoxFloat.Enabled = setting.Enabled;
                     this.comboBoxFloat.IsDirty = true;
                 }
@@ -147,9 +147,9 @@ namespace Gears.UI
             Gears.SettingsManager.Settings.SliderWorldSetting clientModSetting = this.setting as Gears.SettingsManager.Settings.SliderWorldSetting;
             if (clientModSetting != null)
             {
-                // double.ToString uses the current culture, and the result must read back through
-                // double.Parse for the slider to refresh.
-                string floatString = newValue.ToString();
+                // Written in the standard culture, which double.Parse reads back for the slider to
+                // refresh.
+                string floatString = newValue.ToString(Utils.StandardCulture);
                 CheckIfValueChanged(floatString);
                 this.IsDirty = clientModSetting.CurrentValue != floatString;
                 clientModSetting.CurrentValue = floatString;

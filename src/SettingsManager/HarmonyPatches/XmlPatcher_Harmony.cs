@@ -61,17 +61,17 @@ namespace Gears.SettingsManager.HarmonyPatches
 							string functionCallPrefix = value.Substring(indexOf, ModSettingFunctionName.Length+1);
 
 							string entireFunctionCall = value.Substring(value.IndexOf("modsetting(", StringComparison.OrdinalIgnoreCase) + ModSettingFunctionName.Length+1);
-							// Arguments end at the first ')'. If no ')' exists, IndexOf returns -1
-							// and Substring throws ArgumentOutOfRangeException, which the catch
-							// below does not handle.
-							entireFunctionCall = entireFunctionCall.Substring(0, entireFunctionCall.IndexOf(')'));
-
-							// Quotes are stripped, so 'MyMod','Global','Tab.Cat.Name' becomes
-							// three bare strings. Commas inside an argument cannot be expressed.
-							string[] splittedArguments = entireFunctionCall.Replace("'", "").Split(',');
-
 							try
 							{
+								// Arguments end at the first ')'. If no ')' exists, IndexOf returns -1
+								// and Substring throws ArgumentOutOfRangeException, an ArgumentException
+								// that the catch below reports.
+								entireFunctionCall = entireFunctionCall.Substring(0, entireFunctionCall.IndexOf(')'));
+
+								// Quotes are stripped, so 'MyMod','Global','Tab.Cat.Name' becomes
+								// three bare strings. Commas inside an argument cannot be expressed.
+								string[] splittedArguments = entireFunctionCall.Replace("'", "").Split(',');
+
 								string functionSearchString = $"{functionCallPrefix}{entireFunctionCall})";
 								xAttribute.Value = xAttribute.Value.Replace(functionSearchString, ModSettingEvaluator(splittedArguments));
 								 value = xAttribute.Value;

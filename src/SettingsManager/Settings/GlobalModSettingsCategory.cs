@@ -17,19 +17,19 @@ namespace Gears.SettingsManager.Settings
         public override IGlobalModSettingsTab Tab
         {
             get => tab;
-            // Moving a category detaches it from its old tab and pushes the new tab down to every
-            // child; a category with no current tab of this concrete type keeps its tab unchanged.
+            // Moving a category detaches it from its old tab, if any, and pushes the new tab down
+            // to every child.
             internal set
             {
                 if (tab != value) {
                     if (tab is GlobalModSettingsTab currentTab) {
                         currentTab.RemoveCategoryInternal(name);
-                        tab = value;
-                        // Uses the internal list so the category itself is not included, which
-                        // would reenter this setter.
-                        foreach (GlobalModSetting setting in GetAllSettingsInternal().Cast<GlobalModSetting>()) {
-                            setting.Tab = tab;
-                        }
+                    }
+                    tab = value;
+                    // Uses the internal list so the category itself is not included, which
+                    // would reenter this setter.
+                    foreach (GlobalModSetting setting in GetAllSettingsInternal().Cast<GlobalModSetting>()) {
+                        setting.Tab = tab;
                     }
                 }
             }

@@ -91,8 +91,10 @@ namespace Gears.SettingsManager.Settings
                 // A category of another type is left in the dictionary and false is returned.
                 if (category is GlobalModSettingsCategory gcategory)
                 {
+                    // Removed before its Tab is cleared, since clearing it also detaches it here.
+                    bool removed = categories.Remove(categoryName);
                     gcategory.Tab = null;
-                    return categories.Remove(categoryName);
+                    return removed;
                 }
             }
 
@@ -104,8 +106,9 @@ namespace Gears.SettingsManager.Settings
             if (category is GlobalModSettingsCategory gcategory)
             {
                 // Tab is cleared even when no category of that name is stored here.
+                bool removed = categories.Remove(category.Name);
                 gcategory.Tab = null;
-                return categories.Remove(category.Name);
+                return removed;
             }
 
             return false;

@@ -78,9 +78,8 @@ namespace Gears.SettingsManager.Settings
 
         protected internal override XElement SaveCurrentSettingValueToXml(XElement parent)
         {
-            // The XAttribute constructor throws on a null value, so a setting with no current or
-            // default value cannot be saved this way.
-            parent.Add(new XElement("Setting", new XAttribute("name", name), new XAttribute("value", currentValue)));
+            // A setting with no current or default value is saved with an empty value.
+            parent.Add(new XElement("Setting", new XAttribute("name", name), new XAttribute("value", currentValue ?? "")));
             return parent;
         }
     }

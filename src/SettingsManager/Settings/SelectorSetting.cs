@@ -100,6 +100,7 @@ namespace Gears.SettingsManager.Settings
                 if (this.allowedValues is EmptyValues)
                 {
                     this.allowedValues = selectorSetting.allowedValues;
+                    RefreshFormatter();
                 }
                 if (this.formatter == null)
                 {

@@ -90,6 +90,7 @@ namespace Gears.SettingsManager.Settings
                 if (allowedValues is EmptyValues)
                 {
                     allowedValues = selectorSetting.allowedValues;
+                    RefreshFormatter();
                 }
                 if(formatter == null)
                 {

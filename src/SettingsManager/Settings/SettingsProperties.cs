@@ -112,9 +112,9 @@ namespace Gears.SettingsManager.Settings
                 element.RemoveAttributes();
             }
 
-            element.AddAttribute("increment", increment.ToString());
-            element.AddAttribute("minValue", minBounds.ToString());
-            element.AddAttribute("maxValue", maxBounds.ToString());
+            element.AddAttribute("increment", increment.ToString(null, Utils.StandardCulture));
+            element.AddAttribute("minValue", minBounds.ToString(null, Utils.StandardCulture));
+            element.AddAttribute("maxValue", maxBounds.ToString(null, Utils.StandardCulture));
             return element;
         }
 
@@ -134,9 +134,9 @@ namespace Gears.SettingsManager.Settings
 
         public override string[] GetAllowedValues()
         {
-            // Count is the rounded number of steps plus one: increment 5 over 0..20 gives 5
-            // values.
-            var allowedValues = new string[Mathf.RoundToInt((float)(maxBounds - minBounds) / increment) + 1];
+            // Count is the number of whole steps plus one: increment 5 over 0..20 gives 5 values,
+            // increment 4 over 0..11 gives 3.
+            var allowedValues = new string[(maxBounds - minBounds) / increment + 1];
             int i = 0;
             for (int value = minBounds; value <= maxBounds; value = value + increment, i++)
             {

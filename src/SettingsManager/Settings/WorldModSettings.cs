@@ -140,7 +140,7 @@ namespace Gears.SettingsManager.Settings
             // Only real settings are saved as values; category entries are skipped.
             foreach (var setting in GetAllWorldSettingsInternal())
             {
-                element.Add(new XElement("Setting", new XAttribute("name", setting.Name), new XAttribute("value", setting.CurrentValue)));
+                element.Add(new XElement("Setting", new XAttribute("name", setting.Name), new XAttribute("value", setting.CurrentValue ?? "")));
             }
         }
 

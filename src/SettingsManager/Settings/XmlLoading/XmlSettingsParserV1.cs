@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using GearsAPI.Settings;
 using GearsAPI.Settings.World;
@@ -429,21 +430,21 @@ namespace Gears.SettingsManager.Settings.XmlLoading
 						string maxValueString = propertyElement.GetAttribute("maxValue");
 
 						// A trailing or embedded "%" divides by 100. For example "5%" gives 0.05,
-						// while "5" gives 5.0. Parsing uses the current culture, so a decimal
-						// comma may be needed on some locales.
-						float.TryParse(incrementString.Replace("%", ""), out float increment);
+						// while "5" gives 5.0. Parsing uses the standard culture, so the decimal
+						// mark is a dot on every locale.
+						float.TryParse(incrementString.Replace("%", ""), NumberStyles.Float, Utils.StandardCulture, out float increment);
 						if (incrementString.Contains("%"))
 						{
 							increment /= 100f;
 						}
 
-						float.TryParse(minValueString.Replace("%", ""), out float minValue);
+						float.TryParse(minValueString.Replace("%", ""), NumberStyles.Float, Utils.StandardCulture, out float minValue);
 						if (minValueString.Contains("%"))
 						{
 							minValue /= 100f;
 						}
 
-						float.TryParse(maxValueString.Replace("%", ""), out float maxValue);
+						float.TryParse(maxValueString.Replace("%", ""), NumberStyles.Float, Utils.StandardCulture, out float maxValue);
 						if (maxValueString.Contains("%"))
 						{
 							maxValue /= 100f;
